@@ -124,7 +124,7 @@ namespace Brimeto.SCS900.KDT.TestClient
             Timer timer = m_processTimer;
             m_processTimer.Enabled = false;
 
-            if (this.Harness.GetAppOptionFlag("KeepOpenOnCompletion", false))
+            if (!this.Harness.GetAppOptionFlag("KeepOpenOnCompletion", false))
             {
                 if (OnClientEvent != null)
                     OnClientEvent("App::Exit", null);
