@@ -67,6 +67,11 @@ namespace KDTTestClient.Tests
             return result != null && result.Suspend;
         }
 
+        public void AssertSuspends(string method, params string[] values)
+        {
+            Assert.True(Suspends(this.Call(method, values)));
+        }
+
         public void Dispose()
         {
             this.CloseDialogs();
@@ -125,24 +130,24 @@ namespace KDTTestClient.Tests
         [Fact]
         public void HostEventsChangeWhatTheWaitKeywordsSee()
         {
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForMenu", "file*")));
+            this.host.AssertSuspends("WaitForMenu", "file*");
             this.host.Form.FileMenu.ShowDropDown();
             Assert.Null(this.host.Call("WaitForMenu", "file*"));
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForMenu", "edit*")));
+            this.host.AssertSuspends("WaitForMenu", "edit*");
             this.host.Harness.Send("EventQueue::Empty", this.host.Harness.ActiveDialog);
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForMenu", "")));
+            this.host.AssertSuspends("WaitForMenu", "");
             this.host.Form.FileMenu.ShowDropDown();
             this.host.Form.FileMenu.HideDropDown();
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForMenu", "")));
+            this.host.AssertSuspends("WaitForMenu", "");
 
             Assert.Null(this.host.Call("WaitForMap", "main*"));
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForDialog", "test*")));
+            this.host.AssertSuspends("WaitForDialog", "test*");
             this.host.OpenDialog();
             Assert.Null(this.host.Call("WaitForDialog", "TEST DIALOG"));
             Assert.Null(this.host.Call("WaitForDialog", "testdialog"));
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForMap", "")));
+            this.host.AssertSuspends("WaitForMap", "");
             this.host.CloseDialogs();
-            Assert.True(HostFixture.Suspends(this.host.Call("WaitForDialog", "test*")));
+            this.host.AssertSuspends("WaitForDialog", "test*");
         }
     }
 }

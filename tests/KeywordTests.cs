@@ -15,11 +15,6 @@ namespace KDTTestClient.Tests
             host.CloseDialogs();
         }
 
-        private void AssertSuspends(string method, params string[] values)
-        {
-            Assert.True(HostFixture.Suspends(this.host.Call(method, values)));
-        }
-
         [Fact]
         public void MenuKeywordsCountAndPressTheDroppedDownItems()
         {
@@ -27,7 +22,7 @@ namespace KDTTestClient.Tests
             this.host.Form.FileMenu.ShowDropDown();
             Assert.Null(this.host.Call("VerifyMenuItemCount", "03"));
             Assert.Throws<TestException>(() => this.host.Call("VerifyMenuItemCount", "02"));
-            this.AssertSuspends("PressMenuItem", "open*");
+            this.host.AssertSuspends("PressMenuItem", "open*");
             Assert.IsType<TestDialog>(this.host.Harness.ActiveDialog);
         }
 
@@ -35,14 +30,14 @@ namespace KDTTestClient.Tests
         public void ButtonKeywordsClickTheFirstButton()
         {
             this.host.OpenDialog();
-            this.AssertSuspends("ClickButton", "00");
+            this.host.AssertSuspends("ClickButton", "00");
             Assert.Empty(this.host.Harness.Dialogs);
             this.host.OpenDialog();
-            this.AssertSuspends("ClickButtonOnce", "00");
+            this.host.AssertSuspends("ClickButtonOnce", "00");
             Assert.Empty(this.host.Harness.Dialogs);
             Assert.Throws<TestException>(() => this.host.Call("ClickButtonOnce", "00"));
             this.host.OpenDialog();
-            this.AssertSuspends("ClickDefaultButton");
+            this.host.AssertSuspends("ClickDefaultButton");
             Assert.Empty(this.host.Harness.Dialogs);
         }
 
@@ -93,7 +88,7 @@ namespace KDTTestClient.Tests
             Assert.Null(this.host.Call("ToggleDropDown", ""));
             Assert.False(dialog.Choice.DroppedDown);
             dialog.ActiveControl = dialog.Ok;
-            this.AssertSuspends("SetFocus", "");
+            this.host.AssertSuspends("SetFocus", "");
             Assert.Same(dialog.NameBox, dialog.ActiveControl);
         }
 
@@ -128,22 +123,22 @@ namespace KDTTestClient.Tests
         public void ScrollKeywordsMoveThePanel()
         {
             TestDialog dialog = this.host.OpenDialog();
-            this.AssertSuspends("MoveScrollBar", "30");
+            this.host.AssertSuspends("MoveScrollBar", "30");
             Assert.Equal(-30, dialog.ScrollPanel.AutoScrollPosition.Y);
-            this.AssertSuspends("PageDown");
+            this.host.AssertSuspends("PageDown");
             Assert.Equal(-30 - dialog.ScrollPanel.ClientSize.Height, dialog.ScrollPanel.AutoScrollPosition.Y);
-            this.AssertSuspends("PageUp");
-            this.AssertSuspends("PageUp");
+            this.host.AssertSuspends("PageUp");
+            this.host.AssertSuspends("PageUp");
             Assert.Equal(0, dialog.ScrollPanel.AutoScrollPosition.Y);
         }
 
         [Fact]
         public void MapKeywordsTapTheMapAndSetTheLocation()
         {
-            this.AssertSuspends("TapMap", "");
+            this.host.AssertSuspends("TapMap", "");
             Assert.Equal("Left tap at NaN, NaN, NaN", this.host.Form.Status.Text);
             Assert.Throws<System.ArgumentOutOfRangeException>(() => this.host.Call("TapMap", "1"));
-            this.AssertSuspends("SetLocation", "2");
+            this.host.AssertSuspends("SetLocation", "2");
             Assert.Equal(new[] { 2.0, 2.0, 2.0 }, this.host.Harness.Location);
             Assert.Throws<TestException>(() => this.host.Call("SetLocation", ""));
         }
@@ -161,8 +156,8 @@ namespace KDTTestClient.Tests
         public void PresetKeysTypeIntoTheFocusedControl()
         {
             this.host.Form.Input.Text = "typed";
-            this.AssertSuspends("PressFirstPresetKeys");
-            this.AssertSuspends("PressSecondPresetKeys");
+            this.host.AssertSuspends("PressFirstPresetKeys");
+            this.host.AssertSuspends("PressSecondPresetKeys");
             Assert.Equal("typed", this.host.Form.Input.Text);
         }
 
