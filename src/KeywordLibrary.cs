@@ -246,7 +246,7 @@ internal class KeywordLibrary : IKeywordLibrary
         }
         string controlName = call[XorCipher.XorCharacters("", 60546)];
         string optionText = call[XorCipher.XorCharacters("", 61369)].Trim();
-        bool? notInList = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => {
+        bool? notInList = this.FindInControls<bool?>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => {
             return element.Control.AutomationOptionNotInList(element, optionText);
         });
         if (notInList.HasValue == false) {
@@ -657,9 +657,9 @@ internal class KeywordLibrary : IKeywordLibrary
                 ITestMenuItem[] items = this.TestClient.ActiveMenu.MenuItems;
                 for (int index = 0; index < items.Length; index++) {
                     ITestMenuItem item = items[index];
-                    if (item.ID == itemId && item.Enabled) {
+                    if (item.ID == itemId) {
                         found = true;
-                        isEnabled = true;
+                        isEnabled = item.Enabled;
                         break;
                     }
                 }
@@ -746,7 +746,7 @@ internal class KeywordLibrary : IKeywordLibrary
         string text = call[XorCipher.XorCharacters("", 58013)];
         bool firstFlag = call.ArgAsBool(XorCipher.XorCharacters("", 58101));
         bool secondFlag = call.ArgAsBool(XorCipher.XorCharacters("", 59001));
-        if (!((ITestTranslatableForm)this.TestClient.ActiveDialog).DoesTextExist(text, firstFlag, secondFlag)) {
+        if (this.TestClient.ActiveDialog == null || !((ITestTranslatableForm)this.TestClient.ActiveDialog).DoesTextExist(text, firstFlag, secondFlag)) {
             if (retries > 0) {
                 return this.RetryLater(retries);
             }

@@ -69,7 +69,7 @@ namespace Brimeto.SCS900.Testing.API
         bool AutomationSetFocus(ITestElementReference element);
         bool AutomationClickButton(ITestElementReference element, int buttonIndex);
         bool AutomationDoesTextExist(ITestElementReference element, string text);
-        bool AutomationOptionNotInList(ITestElementReference element, string optionText);
+        bool? AutomationOptionNotInList(ITestElementReference element, string optionText);
         bool AutomationGetControlProperty(ITestElementReference element, UIControlProperty property, int index, ref object value);
         int? AutomationListCount(ITestElementReference element);
         int? AutomationGetCheckbox(ITestElementReference element);

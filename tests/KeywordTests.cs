@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Windows.Forms;
 using Host;
 using SmartLib.KDTFramework;
 using Xunit;
@@ -52,6 +53,8 @@ namespace KDTTestClient.Tests
             Assert.Null(this.host.Call("VerifyListCount", "03"));
             Assert.Throws<TestException>(() => this.host.Call("VerifyListCount", "04"));
             Assert.Single(this.host.Call("IsOptionNotInList", "Delta").Values);
+            this.host.CloseDialogs();
+            this.host.AssertSuspends("IsOptionNotInList", "Delta");
         }
 
         [Fact]
@@ -106,6 +109,13 @@ namespace KDTTestClient.Tests
             Assert.Throws<TestException>(() => this.host.Call("VerifyEnabled", "00"));
             Assert.Null(this.host.Call("VerifyNotVisible", "00"));
             Assert.Throws<TestException>(() => this.host.Call("VerifyVisible", "00"));
+            ToolStripMenuItem item = new ToolStripMenuItem("01") { Name = "01", Enabled = false };
+            this.host.Form.FileMenu.DropDownItems.Add(item);
+            this.host.Form.FileMenu.ShowDropDown();
+            TestFunctionReturnValues result = this.host.Call("VerifyDisabled", "01");
+            this.host.Form.FileMenu.HideDropDown();
+            this.host.Form.FileMenu.DropDownItems.Remove(item);
+            Assert.Null(result);
         }
 
         [Fact]

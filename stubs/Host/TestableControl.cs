@@ -56,10 +56,10 @@ namespace Host
             return items == null ? (int?)null : items.Count;
         }
 
-        public bool AutomationOptionNotInList(ITestElementReference element, string optionText)
+        public bool? AutomationOptionNotInList(ITestElementReference element, string optionText)
         {
             IList items = this.ListItems;
-            return items != null && !items.Contains(optionText);
+            return items == null ? (bool?)null : !items.Contains(optionText);
         }
 
         public bool AutomationToggleDropDown(ITestElementReference element)

@@ -243,9 +243,7 @@ namespace Brimeto.SCS900.KDT.TestClient
                 return true;
 
             string propValue = ActiveDialog.AutomationID;
-            if (propValue == null)
-                return false;
-            if (TestHelpers.IsWildcardMatch(propValue.Trim(), automationNameOrView, true))
+            if (propValue != null && TestHelpers.IsWildcardMatch(propValue.Trim(), automationNameOrView, true))
                 return true;
 
             propValue = ActiveDialog.AutomationName;
