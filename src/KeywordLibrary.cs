@@ -52,10 +52,10 @@ internal class KeywordLibrary : IKeywordLibrary
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 57805), XorCipher.XorCharacters("", 60546), SelectRadioOption),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 59058), XorCipher.XorCharacters("", 60546), IsRadioOptionSelected),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 59130), "", TakeScreenshot),
-                CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 61882), string.Format(XorCipher.XorCharacters("", 61439), (object)5), WaitForDialogText),
+                CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 61882), string.Format(XorCipher.XorCharacters("", 61439), 5), WaitForDialogText),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 57494), XorCipher.XorCharacters("", 59943), VerifyDialogTextAbsent),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 59942), XorCipher.XorCharacters("", 60546), SetFocus),
-                CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 59706), string.Format(XorCipher.XorCharacters("", 57389), (object)5), WaitForControlText),
+                CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 59706), string.Format(XorCipher.XorCharacters("", 57389), 5), WaitForControlText),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 60347), XorCipher.XorCharacters("", 63601), VerifyControlTextAbsent),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 63508), XorCipher.XorCharacters("", 61369), MoveScrollBar),
                 CodeDefinedKeywordDefinition.Create(XorCipher.XorCharacters("", 61073), "", PageUp),
@@ -93,7 +93,7 @@ internal class KeywordLibrary : IKeywordLibrary
             return pending;
         }
         ITestMenu menu = this.TestClient.ActiveMenu;
-        if ((object)menu == (object)null) {
+        if (menu == null) {
             throw new TestException(XorCipher.XorCharacters("", 57420));
         }
         string itemName = call[XorCipher.XorCharacters("", 60546)];
@@ -102,7 +102,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 59520), (object)itemName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 59520), itemName));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -133,13 +133,13 @@ internal class KeywordLibrary : IKeywordLibrary
                 skipText = controlName.Substring(separatorIndex + 2);
             }
         }
-        if ((object)pattern == null) {
+        if (pattern == null) {
             pattern = string.Empty;
         }
         SkipCounter skipCounter = new SkipCounter(skipText);
         foreach (ITestElementReference element in ((ITestableElement)dialog).FindMatchingControls(pattern)) {
             if (skipCounter.DecrementCounter()) {
-                T result = action.Invoke(element);
+                T result = action(element);
                 if (!EqualityComparer<T>.Default.Equals(result, default(T))) {
                     return result;
                 }
@@ -159,7 +159,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62767), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62767), controlName));
         }
         return null;
     }
@@ -170,7 +170,7 @@ internal class KeywordLibrary : IKeywordLibrary
             return TestFunctionReturnValues.SignalSuspendActionProcessing();
         }
         ITestMap map = this.TestClient.ActiveMap;
-        if ((object)map == (object)null) {
+        if (map == null) {
             return TestFunctionReturnValues.SignalSuspendActionProcessing();
         }
         return null;
@@ -188,7 +188,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 58684), (object)itemText));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 58684), itemText));
         }
         return null;
     }
@@ -206,10 +206,10 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 59142), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 59142), controlName));
         }
         if (expectedCount != actualCount.Value) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62824), (object)controlName, (object)expectedCount, (object)actualCount.Value));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62824), controlName, expectedCount, actualCount.Value));
         }
         return null;
     }
@@ -223,17 +223,17 @@ internal class KeywordLibrary : IKeywordLibrary
         string menuName = call[XorCipher.XorCharacters("", 60546)];
         int expectedCount = call.ArgAsInt(XorCipher.XorCharacters("", 61369));
         int? actualCount = null;
-        if ((object)this.TestClient.ActiveMenu != (object)null && this.TestClient.ActiveMenu.MenuItems != null) {
+        if (this.TestClient.ActiveMenu != null && this.TestClient.ActiveMenu.MenuItems != null) {
             actualCount = this.TestClient.ActiveMenu.MenuItems.Count();
         }
         if (!actualCount.HasValue) {
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61921), (object)menuName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61921), menuName));
         }
         if (expectedCount != actualCount.Value) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61976), (object)menuName, (object)expectedCount, (object)actualCount.Value));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61976), menuName, expectedCount, actualCount.Value));
         }
         return null;
     }
@@ -253,7 +253,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62111), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62111), controlName));
         }
         string[] results = new string[1];
         results[0] = (notInList.Value) ? XorCipher.XorCharacters("", 59737) : XorCipher.XorCharacters("", 60040);
@@ -272,7 +272,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 63449), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 63449), controlName));
         }
         return null;
     }
@@ -289,7 +289,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62745), (object)controlName, (object)itemValue));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62745), controlName, itemValue));
         }
         return null;
     }
@@ -306,7 +306,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 63156), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 63156), controlName));
         }
         string[] results = new string[1];
         results[0] = value;
@@ -373,7 +373,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 60899), (object)controlName, (object)stateText));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 60899), controlName, stateText));
         }
         return null;
     }
@@ -390,7 +390,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 59540), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 59540), controlName));
         }
         string[] results = new string[1];
         results[0] = state.Value.ToString();
@@ -409,7 +409,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62009), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62009), controlName));
         }
         return null;
     }
@@ -426,7 +426,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 63426), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 63426), controlName));
         }
         string[] results = new string[1];
         results[0] = (isSelected.Value) ? XorCipher.XorCharacters("", 59737) : XorCipher.XorCharacters("", 60040);
@@ -445,7 +445,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 60976), (object)controlName));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 60976), controlName));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -470,13 +470,13 @@ internal class KeywordLibrary : IKeywordLibrary
         string controlName = call[XorCipher.XorCharacters("", 60546)];
         bool clicked = default(bool);
         int buttonIndex = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
-        if ((object)this.TestClient.ActiveDialog == null) {
+        if (this.TestClient.ActiveDialog == null) {
             clicked = false;
         } else {
             clicked = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationClickButton(element, buttonIndex); });
         }
         if (!clicked) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61113), (object)controlName, (object)buttonIndex));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61113), controlName, buttonIndex));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -506,7 +506,7 @@ internal class KeywordLibrary : IKeywordLibrary
             return pending;
         }
         ITestMap map = this.TestClient.ActiveMap;
-        if ((object)map == (object)null) {
+        if (map == null) {
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
@@ -521,7 +521,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (string.Compare(tapTypeText, XorCipher.XorCharacters("", 61668), true) == 0) {
                 tapType = MouseTapType.Right;
             } else {
-                throw new ArgumentOutOfRangeException(string.Format(XorCipher.XorCharacters("", 63259), (object)tapTypeText));
+                throw new ArgumentOutOfRangeException(string.Format(XorCipher.XorCharacters("", 63259), tapTypeText));
             }
         }
         double x = ((string.IsNullOrEmpty(xText)) ? this.TestHarness.MissingValueConstant : double.Parse(xText));
@@ -560,7 +560,7 @@ internal class KeywordLibrary : IKeywordLibrary
         string controlName = call[XorCipher.XorCharacters("", 60546)];
         bool clicked = false;
         int buttonOrdinal = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
-        if ((object)this.TestClient.ActiveDialog == null) {
+        if (this.TestClient.ActiveDialog == null) {
             clicked = false;
         } else {
             clicked = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationClickButton(element, buttonOrdinal); });
@@ -569,7 +569,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 60762), (object)controlName, (object)buttonOrdinal));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 60762), controlName, buttonOrdinal));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -584,7 +584,7 @@ internal class KeywordLibrary : IKeywordLibrary
         bool found = this.TryGetControlProperty(UIControlProperty.BoolPropIsVisible, call, out propertyValue);
         if (!found) {
             ITestMenu menu = this.TestClient.ActiveMenu;
-            if ((object)menu != (object)null) {
+            if (menu != null) {
                 string itemId = call[XorCipher.XorCharacters("", 59185)];
                 ITestMenuItem[] items = this.TestClient.ActiveMenu.MenuItems;
                 for (int index = 0; index < items.Length; index++) {
@@ -652,7 +652,7 @@ internal class KeywordLibrary : IKeywordLibrary
         bool found = this.TryGetControlProperty(UIControlProperty.BoolPropIsEnabled, call, out isEnabled);
         if (!found) {
             ITestMenu menu = this.TestClient.ActiveMenu;
-            if ((object)menu != (object)null) {
+            if (menu != null) {
                 string itemId = call[XorCipher.XorCharacters("", 59185)];
                 ITestMenuItem[] items = this.TestClient.ActiveMenu.MenuItems;
                 for (int index = 0; index < items.Length; index++) {
@@ -665,7 +665,7 @@ internal class KeywordLibrary : IKeywordLibrary
                 }
             }
         }
-        if (!found && (object)this.TestClient.ActiveDialog != null && this.TestClient.ActiveDialog.MenuItems != null) {
+        if (!found && this.TestClient.ActiveDialog != null && this.TestClient.ActiveDialog.MenuItems != null) {
             string itemId = call[XorCipher.XorCharacters("", 59185)];
             ITestMenuItem[] items = this.TestClient.ActiveDialog.MenuItems;
             for (int index = 0; index < items.Length; index++) {
@@ -692,7 +692,7 @@ internal class KeywordLibrary : IKeywordLibrary
     {
         string controlName = call[XorCipher.XorCharacters("", 59185)];
         int propertyIndex = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
-        if ((object)this.TestClient.ActiveDialog == null) {
+        if (this.TestClient.ActiveDialog == null) {
             value = false;
             return false;
         }
@@ -750,7 +750,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61908), (object)text));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61908), text));
         }
         return null;
     }
@@ -760,7 +760,7 @@ internal class KeywordLibrary : IKeywordLibrary
         bool firstFlag = call.ArgAsBool(XorCipher.XorCharacters("", 58101));
         bool secondFlag = call.ArgAsBool(XorCipher.XorCharacters("", 59001));
         if (((ITestTranslatableForm)this.TestClient.ActiveDialog).DoesTextExist(text, firstFlag, secondFlag)) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), (object)text));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), text));
         }
         return null;
     }
@@ -781,7 +781,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61908), (object)text));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61908), text));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -793,7 +793,7 @@ internal class KeywordLibrary : IKeywordLibrary
         call.ArgAsBool(XorCipher.XorCharacters("", 59001));
         bool exists = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationDoesTextExist(element, dialogText); });
         if (exists) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), (object)dialogText));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), dialogText));
         }
         return null;
     }
@@ -827,7 +827,7 @@ internal class KeywordLibrary : IKeywordLibrary
             int now = Environment.TickCount;
             int expiry = continuation.Value.ExpiryTickCount;
             if (now < expiry) {
-                result = TestFunctionReturnValues.SignalSuspendActionProcessing((object)continuation);
+                result = TestFunctionReturnValues.SignalSuspendActionProcessing(continuation);
                 retries = 0;
                 return true;
             }
@@ -859,7 +859,7 @@ internal class KeywordLibrary : IKeywordLibrary
         state.ExpiryTickCount = Environment.TickCount + delay;
         state.RemainingCalls = retries;
         continuation = new ContinuationState?(state);
-        return TestFunctionReturnValues.SignalSuspendActionProcessing((object)continuation);
+        return TestFunctionReturnValues.SignalSuspendActionProcessing(continuation);
     }
     private TestFunctionReturnValues MoveScrollBar(ActionCall call)
     {
@@ -874,7 +874,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 57388), (object)position));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 57388), position));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -890,7 +890,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 58342), new object[0]));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 58342)));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -906,7 +906,7 @@ internal class KeywordLibrary : IKeywordLibrary
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 61853), new object[0]));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 61853)));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
