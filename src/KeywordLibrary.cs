@@ -97,7 +97,7 @@ internal class KeywordLibrary : IKeywordLibrary
             throw new TestException(XorCipher.XorCharacters("", 57420));
         }
         string itemName = call[XorCipher.XorCharacters("", 60546)];
-        bool pressed = this.TestClient.ActiveMenu.Press(itemName);
+        bool pressed = menu.Press(itemName);
         if (!pressed) {
             if (retries > 0) {
                 return this.RetryLater(retries);
@@ -468,7 +468,7 @@ internal class KeywordLibrary : IKeywordLibrary
             return pending;
         }
         string controlName = call[XorCipher.XorCharacters("", 60546)];
-        bool clicked = default(bool);
+        bool clicked = false;
         int buttonIndex = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
         if (this.TestClient.ActiveDialog == null) {
             clicked = false;
@@ -527,7 +527,7 @@ internal class KeywordLibrary : IKeywordLibrary
         double x = ((string.IsNullOrEmpty(xText)) ? this.TestHarness.MissingValueConstant : double.Parse(xText));
         double y = ((string.IsNullOrEmpty(yText)) ? this.TestHarness.MissingValueConstant : double.Parse(yText));
         double z = ((string.IsNullOrEmpty(zText)) ? this.TestHarness.MissingValueConstant : double.Parse(zText));
-        this.TestClient.ActiveMap.Tap(tapType, x, y, z);
+        map.Tap(tapType, x, y, z);
         return this.FinishAfter(DelayMilliseconds);
     }
     private TestFunctionReturnValues SetLocation(ActionCall call)
@@ -586,7 +586,7 @@ internal class KeywordLibrary : IKeywordLibrary
             ITestMenu menu = this.TestClient.ActiveMenu;
             if (menu != null) {
                 string itemId = call[XorCipher.XorCharacters("", 59185)];
-                ITestMenuItem[] items = this.TestClient.ActiveMenu.MenuItems;
+                ITestMenuItem[] items = menu.MenuItems;
                 for (int index = 0; index < items.Length; index++) {
                     if (items[index].ID == itemId) {
                         found = true;
@@ -654,7 +654,7 @@ internal class KeywordLibrary : IKeywordLibrary
             ITestMenu menu = this.TestClient.ActiveMenu;
             if (menu != null) {
                 string itemId = call[XorCipher.XorCharacters("", 59185)];
-                ITestMenuItem[] items = this.TestClient.ActiveMenu.MenuItems;
+                ITestMenuItem[] items = menu.MenuItems;
                 for (int index = 0; index < items.Length; index++) {
                     ITestMenuItem item = items[index];
                     if (item.ID == itemId) {
@@ -824,9 +824,7 @@ internal class KeywordLibrary : IKeywordLibrary
     {
         ContinuationState? continuation = (ContinuationState?)call.ContinuationValue;
         if (continuation.HasValue) {
-            int now = Environment.TickCount;
-            int expiry = continuation.Value.ExpiryTickCount;
-            if (now < expiry) {
+            if (Environment.TickCount < continuation.Value.ExpiryTickCount) {
                 result = TestFunctionReturnValues.SignalSuspendActionProcessing(continuation);
                 retries = 0;
                 return true;
@@ -853,13 +851,10 @@ internal class KeywordLibrary : IKeywordLibrary
     }
     private TestFunctionReturnValues Suspend(int delay, int retries)
     {
-        ContinuationState? continuation;
-        ContinuationState state;
-        state = default(ContinuationState);
+        ContinuationState state = default(ContinuationState);
         state.ExpiryTickCount = Environment.TickCount + delay;
         state.RemainingCalls = retries;
-        continuation = new ContinuationState?(state);
-        return TestFunctionReturnValues.SignalSuspendActionProcessing(continuation);
+        return TestFunctionReturnValues.SignalSuspendActionProcessing(state);
     }
     private TestFunctionReturnValues MoveScrollBar(ActionCall call)
     {

@@ -121,7 +121,6 @@ namespace Brimeto.SCS900.KDT.TestClient
 
         void StopProcessTimer()
         {
-            Timer timer = m_processTimer;
             m_processTimer.Enabled = false;
 
             if (!this.Harness.GetAppOptionFlag("KeepOpenOnCompletion", false))
@@ -140,8 +139,7 @@ namespace Brimeto.SCS900.KDT.TestClient
 
         private void ProcessTests()
         {
-            Timer timer = m_processTimer;
-            if (timer.Enabled == false)
+            if (m_processTimer.Enabled == false)
                 return;
 
             if (m_processor.CompletedAllTests)
@@ -231,7 +229,7 @@ namespace Brimeto.SCS900.KDT.TestClient
                 return false;
             if (string.IsNullOrEmpty(automationID))
                 return true;
-            return TestHelpers.IsWildcardMatch(ActiveMenu.AutomationID, automationID, true);
+            return TestHelpers.IsWildcardMatch(menu.AutomationID, automationID, true);
         }
 
         internal bool IsActiveDialog(string automationNameOrView)
@@ -242,11 +240,11 @@ namespace Brimeto.SCS900.KDT.TestClient
             if (string.IsNullOrEmpty(automationNameOrView))
                 return true;
 
-            string propValue = ActiveDialog.AutomationID;
+            string propValue = dialog.AutomationID;
             if (propValue != null && TestHelpers.IsWildcardMatch(propValue.Trim(), automationNameOrView, true))
                 return true;
 
-            propValue = ActiveDialog.AutomationName;
+            propValue = dialog.AutomationName;
             if (propValue == null)
                 return false;
             if (TestHelpers.IsWildcardMatch(propValue.Trim(), automationNameOrView, true))
