@@ -559,17 +559,17 @@ internal class KeywordLibrary : IKeywordLibrary
         }
         string controlName = call[XorCipher.XorCharacters("", 60546)];
         bool clicked = false;
-        int buttonOrdinal = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
+        int buttonIndex = call.ArgAsInt(XorCipher.XorCharacters("", 61931));
         if (this.TestClient.ActiveDialog == null) {
             clicked = false;
         } else {
-            clicked = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationClickButton(element, buttonOrdinal); });
+            clicked = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationClickButton(element, buttonIndex); });
         }
         if (!clicked) {
             if (retries > 0) {
                 return this.RetryLater(retries);
             }
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 60762), controlName, buttonOrdinal));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 60762), controlName, buttonIndex));
         }
         return this.FinishAfter(DelayMilliseconds);
     }
@@ -788,12 +788,12 @@ internal class KeywordLibrary : IKeywordLibrary
     private TestFunctionReturnValues VerifyControlTextAbsent(ActionCall call)
     {
         string controlName = call[XorCipher.XorCharacters("", 60546)];
-        string dialogText = call[XorCipher.XorCharacters("", 58013)];
+        string text = call[XorCipher.XorCharacters("", 58013)];
         call.ArgAsBool(XorCipher.XorCharacters("", 58101));
         call.ArgAsBool(XorCipher.XorCharacters("", 59001));
-        bool exists = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationDoesTextExist(element, dialogText); });
+        bool exists = this.FindInControls<bool>(this.TestHarness.ActiveDialog, controlName, (ITestElementReference element) => { return element.Control.AutomationDoesTextExist(element, text); });
         if (exists) {
-            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), dialogText));
+            throw new TestException(string.Format(XorCipher.XorCharacters("", 62731), text));
         }
         return null;
     }

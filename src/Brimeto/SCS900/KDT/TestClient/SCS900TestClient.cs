@@ -27,11 +27,11 @@ namespace Brimeto.SCS900.KDT.TestClient
             set { m_harness = value; }
         }
 
-        string m_parserFile;
+        string m_inputFilePath;
         internal string InputFilePath
         {
-            get { return m_parserFile; }
-            set { m_parserFile = value; }
+            get { return m_inputFilePath; }
+            set { m_inputFilePath = value; }
         }
 
         string m_outputFolder;
